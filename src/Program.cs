@@ -48,7 +48,7 @@ namespace BridgeWatchDog
 
         private static void RunBatFile(string filename)
         {
-            Process.Start(new ProcessStartInfo(filename) { UseShellExecute = false, RedirectStandardOutput = false });
+            Process.Start(new ProcessStartInfo(filename) { UseShellExecute = false, RedirectStandardOutput = false })?.Dispose();
         }
     }
 }
